@@ -1,0 +1,20 @@
+/*
+ * A private constructor lets only the nested records derive, so a match over Named, Items and
+ * Plants covers every case of Contents.
+ */
+using System.Linq;
+
+namespace MachineSpeed.Core;
+
+// What a machine holds, as the home's cell says it.
+public abstract record Contents
+{
+    private Contents() { }
+
+    public sealed record Named(string Name) : Contents;
+    public sealed record Items(int Count) : Contents;
+
+    // At the bench at the same time as Growing and Ready are below, so a
+    // person can tell "few left" from "most ripe".
+    public sealed record Plants(int Growing, int Ready) : Contents;
+}
