@@ -9,7 +9,7 @@ public static class Collecting
 {
     /// <summary>Whether the machine has finished and is a stove or a hot pot.</summary>
     public static bool Can(MachineRow row) =>
-        row.State == MachineState.Finished && row.Kind is MachineKind.Stove or MachineKind.HotPot;
+        row.State == MachineState.Finished && row.Kind is MachineKind.Cooking;
 }
 
 /// <summary>What came of collecting a finished dish.</summary>

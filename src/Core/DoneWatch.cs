@@ -58,14 +58,14 @@ public sealed class DoneWatch
     static DoneWhat? Note(MachineRow row, MachineState last)
     {
         // Example: Running then OutOfFuel gives OutOfFuel, while Finished then OutOfFuel gives
-        // nothing, since only Growing or Running count as mid-run.
+        // nothing, since only Running counts as mid-run.
         if (row.Kind is MachineKind.Compost or MachineKind.Plants ||
             row.State == last) return null;
         return row.State switch
         {
             MachineState.Finished => DoneWhat.Finished,
             MachineState.OutOfFuel when
-                last is MachineState.Growing or MachineState.Running => DoneWhat.OutOfFuel,
+                last is MachineState.Running => DoneWhat.OutOfFuel,
             _ => null,
         };
     }

@@ -65,12 +65,12 @@ public sealed class HomeScan
         rows.AddRange(_rows);
         if (_growing + _ready > 0)
         {
-            // Any ready plant makes the summary Ready with no time; otherwise it is Growing and
+            // Any ready plant makes the summary Finished with no time; otherwise it is Running and
             // carries the soonest time, under id 0 and an empty name.
-            var state = _ready > 0 ? MachineState.Ready : MachineState.Growing;
+            var state = _ready > 0 ? MachineState.Finished : MachineState.Running;
             rows.Add(new(MachineKind.Plants, 0, "", new Contents.Plants(_growing, _ready),
-                state, state == MachineState.Growing ? _soonest : null,
-                RemainExact: false,
+                state, state == MachineState.Running ? _soonest : null,
+                CanRush: false,
                 Icon: MachineIcons.KindIcon(MachineKind.Plants)));
         }
         return rows;

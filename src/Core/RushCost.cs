@@ -57,7 +57,7 @@ public static class RushCost {
     public static RushPlan Plan(MachineRow row, int points, double pointsPerHour) {
         // The remain captured by the pattern is what gets priced. The comparison is >=, so a
         // wallet holding exactly the price is enough.
-        return row is { CanRush: true, State: BarState.Running, RemainSeconds: > 0 and var remain }
+        return row is { CanRush: true, State: MachineState.Running, RemainSeconds: > 0 and var remain }
             ? Of(remain, pointsPerHour) is var need && points >= need
                 ? new RushPlan.Affordable(need)
                 : new RushPlan.TooFew(need, points)
