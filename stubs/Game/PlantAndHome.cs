@@ -128,7 +128,7 @@ public sealed class FridgeComponent : BaseAgentComponent
     public const float SpoilPerHour = 2f;
 
     public float ColdRate = 0.5f;
-    public readonly List<(string Food, float Freshness)> Foods = new() { ("Milk", 100f) };
+    public readonly List<(string Food, double Freshness)> Foods = new() { ("Milk", 100d) };
 
     /// <summary>How fast food spoils in it against outside, with the survivor's talent.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -144,7 +144,7 @@ public sealed class FridgeComponent : BaseAgentComponent
     }
 
     public override string Describe() =>
-        string.Join(", ", Foods.Select(f => $"{f.Food} {f.Freshness:0.00}% fresh"));
+        string.Join(", ", Foods.Select(f => $"{f.Food} {f.Freshness:0.000}% fresh"));
 }
 
 public sealed class DefenseComponent : BaseAgentComponent

@@ -26,8 +26,18 @@ public sealed class HostRun
 
     public string[] Lines => Output.Split('\n', StringSplitOptions.TrimEntries);
 
-    /// <summary>The lines printed after the first command that starts with the given text.</summary>
-    public string After(string command) => Output[Output.IndexOf("> " + command, StringComparison.Ordinal)..];
+    /// <summary>What was printed from the first command that starts with the given text on.</summary>
+    public string After(string command) => Output[Where(command)..];
+
+    /// <summary>What was printed before the first command that starts with the given text.</summary>
+    public string Before(string command) => Output[..Where(command)];
+
+    private int Where(string command)
+    {
+        var at = Output.IndexOf("> " + command, StringComparison.Ordinal);
+        Assert.True(at >= 0, "the host never ran " + command);
+        return at;
+    }
 
     /// <summary>A new folder with the plug-in's settings file holding these lines.</summary>
     public static string NewDir(string settings = "")
