@@ -157,7 +157,7 @@ public static class AreaUnlockConstants
 
 public sealed class SurvivalResultsManager
 {
-    private int _points = 3;
+    private int _points = 10;
 
     public int GetSurvivalPoint() => _points;
 
