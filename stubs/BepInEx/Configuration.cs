@@ -148,7 +148,7 @@ public sealed class ConfigFile
         _entries.FirstOrDefault(e => string.Equals(e.Key.Section, section, StringComparison.OrdinalIgnoreCase)
             && string.Equals(e.Key.Key, key, StringComparison.OrdinalIgnoreCase)).Value;
 
-    public void Reload()
+    private void Reload()
     {
         _read.Clear();
         if (!File.Exists(ConfigFilePath))

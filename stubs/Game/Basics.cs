@@ -42,7 +42,6 @@ namespace GameCore.HotUpdate
 
     public sealed class Config_Item
     {
-        public int Id;
         public string ItemName;
         public string ItemName_Local = "";
         public int Life;
@@ -52,7 +51,6 @@ namespace GameCore.HotUpdate
 
     public sealed class Config_Furniture
     {
-        public int Id;
         public string Name = "";
         public string Name_Local = "";
         public string ICON;
@@ -66,7 +64,6 @@ namespace GameCore.HotUpdate
 
     public sealed class Config_Plant
     {
-        public int Id;
         public int GrowthHours;
         public int CropItemId;
         public int CropCount;
@@ -97,10 +94,10 @@ namespace GameCore.HotUpdate
         };
 
         private readonly Dictionary<int, Config_Item> _items =
-            Items.ToDictionary(i => i.Id, i => new Config_Item { Id = i.Id, ItemName = "Item_" + i.Id, Life = i.Life, CompostTier = i.Tier });
+            Items.ToDictionary(i => i.Id, i => new Config_Item { ItemName = "Item_" + i.Id, Life = i.Life, CompostTier = i.Tier });
 
         private readonly Dictionary<int, Config_Furniture> _furniture = Enumerable.Range(1101, 12)
-            .ToDictionary(id => id, id => new Config_Furniture { Id = id, ActionPos = id == 1105 ? "CookPoint" : null });
+            .ToDictionary(id => id, id => new Config_Furniture { ActionPos = id == 1105 ? "CookPoint" : null });
 
         public Il2CppGeneric.Dictionary<int, Config_FurniturePlant> _Config_FurniturePlant_Dict = new();
 
@@ -113,7 +110,7 @@ namespace GameCore.HotUpdate
         public Config_Chapter Get_Config_Chapter(int id) => id == 1 ? new Config_Chapter { TimeScale = 60 } : null;
 
         public Config_Plant Get_Config_Plant(int id) => id == 3001
-            ? new Config_Plant { Id = 3001, GrowthHours = 4, CropItemId = 2020, CropCount = 3, SeedItemId = 2021, SeedCount = 1 }
+            ? new Config_Plant { GrowthHours = 4, CropItemId = 2020, CropCount = 3, SeedItemId = 2021, SeedCount = 1 }
             : null;
 
         /// <summary>The text for a key in the current language; an unknown key comes back as it is.</summary>

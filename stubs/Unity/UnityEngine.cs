@@ -16,8 +16,6 @@ namespace UnityEngine
         None,
         Escape,
         Mouse0,
-        Tab,
-        M,
         I,
     }
 
