@@ -119,10 +119,9 @@ public sealed class Player(BasePlugin plugin)
                 machine.BuildShredderPanelData();
                 for (var i = 0; i < count; i++)
                     items.TryAddItemToBag(machine.InstanceId, itemId, 1, hour, -1, 1, 1f);
-                var outOf = shredder.Output.GetValueOrDefault(itemId);
-                if (count < 0 && outOf > 0)
-                    shredder.Output[itemId] = Math.Max(0, outOf + count);
-                else
+                if (count < 0 && shredder.Output.GetValueOrDefault(itemId) > 0)
+                    shredder.Output[itemId] = Math.Max(0, shredder.Output[itemId] + count);
+                else if (count < 0)
                     foreach (var item in shredder.Hopper.Where(i => i.ConfigId == itemId && i._InstanceId_k__BackingField != shredder.HeadItemId).Take(-count).ToList())
                         items.Remove(item);
                 if (shredder.State == 3 && shredder.Hopper.Count == 0 && shredder.Output.Values.Sum() == 0)
