@@ -5,6 +5,7 @@
  * is never retried and an installed hook is never removed.
  */
 using System;
+using MachineSpeed.Core;
 
 namespace MachineSpeed.Adapters;
 

@@ -255,19 +255,6 @@ internal sealed partial class MachineReader
     }
 
     /// <summary>
-    /// Keeps the three name caches to one world, config and language: their stamp changes with the
-    /// config, the language and a world other than the last one, and a new stamp empties them.
-    /// </summary>
-    private void UseWorld(BattleLogicWorld world, ConfigManager config)
-    {
-        var stamp = (config.Pointer, GameLanguage.Key(), world.Pointer == _lastWorld);
-        _looks.Use(stamp);
-        _itemNames.Use(stamp);
-        _products.Use(stamp);
-        _lastWorld = world.Pointer;
-    }
-
-    /// <summary>
     /// Null when the survival results manager is missing or the read throws.
     /// </summary>
     public int? Points(BattleLogicWorld world)

@@ -8,7 +8,6 @@
  */
 using System;
 using ExiledToolkit;
-using GameCore.HotUpdate.Battle.Logic;
 using MachineSpeed.Core;
 using R3;
 using UnityEngine;
@@ -252,29 +251,6 @@ internal sealed partial class OverviewSession
             ? (MachineList.Count(home.Rows, MachineGroup.Working), MachineList.Count(home.Rows, MachineGroup.Needs))
             : (0, 0));
         if (_isOpen) Show(read, nowSeconds, false, chinese);
-    }
-
-    /// A home read's machines that finished since the last one become toasts. Any other
-    /// read, or a new world, forgets what was seen, so nothing loaded from another screen
-    /// is news.
-    private void WatchForDone(MachineRead read, bool isChinese)
-    {
-        if (read is not MachineRead.Home home)
-        {
-            _watch.Forget();
-            return;
-        }
-        nint world = GameSingleton.Existing<BattleLogicWorld>()?.Pointer ?? IntPtr.Zero;
-        if (world != _world)
-        {
-            _watch.Forget();
-            _world = world;
-        }
-        foreach (DoneNote note in _watch.See(home.Rows))
-        {
-            if (_isToasting)
-                _toasts.Show(note, isChinese);
-        }
     }
 
     private void SendLive(bool isLive, bool isChinese)

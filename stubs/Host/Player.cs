@@ -1,5 +1,5 @@
 /*
- * The player's commands, as HOST.md lists them: each one is what the player does in the game,
+ * The player's commands, as the README lists them: each one is what the player does in the game,
  * carried out through the game stand-in's own methods, followed by a frame.
  */
 using System.Globalization;

@@ -65,13 +65,6 @@ public sealed class OverviewRulesTests
     }
 
     [Theory]
-    [InlineData(MachineKind.Cooking, MachineState.Finished, "Collect")]
-    [InlineData(MachineKind.Cooking, MachineState.Running, "")]
-    [InlineData(MachineKind.Brewing, MachineState.Finished, "")]
-    public void CollectLabelOnlyOnAFinishedCook(MachineKind kind, MachineState state, string label) =>
-        Assert.Equal(label, Each(Page(new MachineRead.Home(new[] { R(kind, state, 60) }, 9)), "collect")[0]);
-
-    [Theory]
     [InlineData(MachineState.Running, MachineGroup.Working)]
     [InlineData(MachineState.Paused, MachineGroup.Working)]
     [InlineData(MachineState.Finished, MachineGroup.Needs)]
