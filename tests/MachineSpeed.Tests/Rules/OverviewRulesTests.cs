@@ -1,5 +1,5 @@
 /*
- * Overview rules: the page's JSON for each read, a row's rush and collect fields, grouping and
+ * Overview rules: the page's JSON for each read, a row's rush field, grouping and
  * ordering of rows, the home scan's slices and plant summary, icon paths, string literals, the
  * page's commands and the shredder page's numbers.
  */
