@@ -13,14 +13,13 @@ using BepInEx.Unity.IL2CPP;
 using HarmonyLib;
 using MachineSpeed.Adapters;
 using MachineSpeed.Core;
-using BaseUnityPlugin = BepInEx.Unity.IL2CPP.BasePlugin;
 
 namespace MachineSpeed;
 
 [BepInPlugin(Guid, "Machine Speed", Version)]
-[BepInDependency("com.dev.survivallog.exiledtoolkit", ">=0.11.0")]
-[BepInDependency("com.dev.survivallog.daylength", BepInDependency.DependencyFlags.SoftDependency)]
-public sealed class Plugin : BaseUnityPlugin
+[BepInDependency(OptionalLive.ToolkitGuid, OptionalLive.ToolkitVersion)]
+[BepInDependency(DayLengthWorld.DayLengthGuid, BepInDependency.DependencyFlags.SoftDependency)]
+public sealed class Plugin : BasePlugin
 {
     private const string Guid = "com.dev.survivallog.machinespeed";
     private const string Version = "0.8.1";
@@ -116,7 +115,7 @@ public sealed class Plugin : BaseUnityPlugin
             var fuel = FuelUse.From(cookingFuel.Value);
             // The key reads "Machines/CookingFuel". A note comes back only when the written fuel
             // value was clamped or rejected, and only then is it logged.
-            var note = fuel.Complaint("Machines/" + cookingFuel.Definition.Key);
+            var note = fuel.Complaint(Section + "/" + cookingFuel.Definition.Key);
             if (note != null)
                 log.Write(note);
             CookingPatch.Use(speed);
