@@ -65,10 +65,10 @@ internal sealed partial class MachineReader
     /// <summary>
     /// Display name and icon per furniture model and kind, filled by Looks.
     /// </summary>
-    private readonly StampedCache<(nint Machine, string Series, bool Mine), (int Model, MachineKind Kind), (string Name, string Icon)>
+    private readonly StampedCache<(nint Config, string Language, bool IsLastWorld), (int Model, MachineKind Kind), (string Name, string Icon)>
         _looks = new();
-    private readonly StampedCache<(nint Machine, string Series, bool Mine), int, string?> _itemNames = new();
-    private readonly StampedCache<(nint Machine, string Series, bool Mine), (MachineKind, int), string?> _products = new();
+    private readonly StampedCache<(nint Config, string Language, bool IsLastWorld), int, string?> _itemNames = new();
+    private readonly StampedCache<(nint Config, string Language, bool IsLastWorld), (MachineKind, int), string?> _products = new();
 
     private readonly Pass _scan = new();
     private readonly HomeScan _home = new();
@@ -118,7 +118,7 @@ internal sealed partial class MachineReader
         return null;
     }
 
-    /// <summary>Скан целиком, как был.</summary>
+    /// <summary>The whole scan in one go.</summary>
     public (MachineRead, long Now) Read()
     {
         // On failure, read always holds NoGame or Away.
@@ -200,7 +200,6 @@ internal sealed partial class MachineReader
     /// </summary>
     private bool LoadedGame(out BattleLogicWorld world, out ConfigManager config, out AgentManager agents)
     {
-        world = default!; config = default!; agents = default!;
         world = GameSingleton.Existing<BattleLogicWorld>()!;
         config = GameSingleton.Existing<ConfigManager>()!;
         agents = world?._AgentManager!;
@@ -232,7 +231,7 @@ internal sealed partial class MachineReader
 
     private bool IsStillThere()
     {
-        // Копия могла смениться и снова остаться домашней: указатели - единственный ярлык игры.
+        // The game instance may have changed and still be at home: the pointers are all that tell it apart.
         return LoadedGame(out var world, out var config, out var agents) &&
                world.Pointer == _scan.WorldPointer &&
                config.Pointer == _scan.ConfigPointer &&
