@@ -27,10 +27,8 @@ internal static class BrewingOutputPatch
 
     public static void Apply(Harmony harmony, SpeedLog log)
     {
-        var failures = new HookFailures(log.Write, "changing the brewing output", "amount");
-        var first = new FirstUse(log.WriteFileOnly);
-        _failures = failures;
-        _first = first;
+        _failures = new HookFailures(log.Write, "changing the brewing output", "amount");
+        _first = new FirstUse(log.WriteFileOnly);
 
         _hook = new AmountHook(log, "brewing output", () =>
             harmony.Patch(

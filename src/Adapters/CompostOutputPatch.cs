@@ -34,10 +34,8 @@ internal static class CompostOutputPatch
 
     public static void Apply(Harmony harmony, SpeedLog log)
     {
-        var failures = new HookFailures(log.Write, "changing the compost output", "amount");
-        var first = new FirstUse(log.WriteFileOnly);
-        _failures = failures;
-        _first = first;
+        _failures = new HookFailures(log.Write, "changing the compost output", "amount");
+        _first = new FirstUse(log.WriteFileOnly);
 
         _hook = new AmountHook(log, "compost output", () => harmony.Patch(
             Machine.Method(typeof(ItemManager), nameof(ItemManager.CheckAndProcessRot)),

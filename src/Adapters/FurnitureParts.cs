@@ -11,7 +11,7 @@ using MachineSpeed.Core;
 namespace MachineSpeed.Adapters;
 
 /// <summary>
-/// What a shop machine can do, worked out once per machine kind rather than once per
+/// What a machine can do, worked out once per machine kind rather than once per
 /// call into it.
 /// </summary>
 internal static class FurnitureParts
@@ -33,11 +33,11 @@ internal static class FurnitureParts
     /// </summary>
     public static MachineParts Of(Furniture furniture)
     {
-        var configId = ((BaseAgent)furniture)._AgentConfigId_k__BackingField;
+        var configId = furniture._AgentConfigId_k__BackingField;
         if (ByConfig.TryGetValue(configId, out var known))
             return known;
 
-        var components = ((BaseAgent)furniture).agentComponentDictionary;
+        var components = furniture.agentComponentDictionary;
         // Nothing is stored here, so a later call probes again once the components exist.
         if (components == null)
             return MachineParts.None;
@@ -53,17 +53,16 @@ internal static class FurnitureParts
     private static MachineParts Probe(Furniture furniture, int configId)
     {
         var parts = MachineParts.None;
-        var agent = (BaseAgent)furniture;
-        if (AgentTools.GetAgentComponent<DroneTripComponent>(agent) != null) parts |= MachineParts.Drone;
+        if (AgentTools.GetAgentComponent<DroneTripComponent>(furniture) != null) parts |= MachineParts.Drone;
         // Compost bins are recognised by their config id, not by a component.
         if (CompostConfig.IsCompostBin(configId)) parts |= MachineParts.CompostBin;
-        if (AgentTools.GetAgentComponent<ShredderComponent>(agent) != null) parts |= MachineParts.Shredder;
-        if (AgentTools.GetAgentComponent<CompressorComponent>(agent) != null) parts |= MachineParts.RationPress;
-        if (AgentTools.GetAgentComponent<DyeComponent>(agent) != null) parts |= MachineParts.DyeVat;
-        if (AgentTools.GetAgentComponent<BrewComponent>(agent) != null) parts |= MachineParts.Brewing;
-        if (AgentTools.GetAgentComponent<CookingComponent>(agent) != null) parts |= MachineParts.Cooking;
-        if (AgentTools.GetAgentComponent<GeneratorFuelComponent>(agent) != null) parts |= MachineParts.Generator;
-        if (AgentTools.GetAgentComponent<PlantComponent>(agent) != null) parts |= MachineParts.Plant;
+        if (AgentTools.GetAgentComponent<ShredderComponent>(furniture) != null) parts |= MachineParts.Shredder;
+        if (AgentTools.GetAgentComponent<CompressorComponent>(furniture) != null) parts |= MachineParts.RationPress;
+        if (AgentTools.GetAgentComponent<DyeComponent>(furniture) != null) parts |= MachineParts.DyeVat;
+        if (AgentTools.GetAgentComponent<BrewComponent>(furniture) != null) parts |= MachineParts.Brewing;
+        if (AgentTools.GetAgentComponent<CookingComponent>(furniture) != null) parts |= MachineParts.Cooking;
+        if (AgentTools.GetAgentComponent<GeneratorFuelComponent>(furniture) != null) parts |= MachineParts.Generator;
+        if (AgentTools.GetAgentComponent<PlantComponent>(furniture) != null) parts |= MachineParts.Plant;
         return parts;
     }
 }

@@ -28,10 +28,8 @@ internal static class HarvestOutputPatch
 
     public static void Apply(Harmony harmony, SpeedLog log)
     {
-        var failures = new HookFailures(log.Write, "changing the harvest output", "amount");
-        var first = new FirstUse(log.WriteFileOnly);
-        _failures = failures;
-        _first = first;
+        _failures = new HookFailures(log.Write, "changing the harvest output", "amount");
+        _first = new FirstUse(log.WriteFileOnly);
 
         _hook = new AmountHook(log, "harvest output", () =>
         {

@@ -45,11 +45,9 @@ internal static class ShredderOutputPatch
     /// </summary>
     public static void Apply(Harmony harmony, SpeedLog log)
     {
-        var failures = new HookFailures(log.Write,
+        _failures = new HookFailures(log.Write,
             "changing the shredder's output", "amount");
-        var first = new FirstUse(log.WriteFileOnly);
-        _failures = failures;
-        _first = first;
+        _first = new FirstUse(log.WriteFileOnly);
 
         _hook = new AmountHook(log, "shredder output", () =>
         {
@@ -102,8 +100,7 @@ internal static class ShredderOutputPatch
         {
             PaidOut.Clear();
             // A missing shredder component or head item gives id 0, which leaves the span closed.
-            var id = __instance?._shredderComp?.HeadItemId;
-            _shreddedItemId = id ?? 0L;
+            _shreddedItemId = __instance?._shredderComp?.HeadItemId ?? 0L;
             _isSettling = _shreddedItemId != 0;
         }
         catch (Exception ex)
