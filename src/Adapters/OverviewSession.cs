@@ -35,7 +35,7 @@ internal sealed partial class OverviewSession
     /// Used until UseSettings supplies a rate, which is passed through RushCost.Rate before it is
     /// kept.
     /// </summary>
-    private double _pointsPerHour = 0.25;
+    private double _pointsPerHour = RushCost.DefaultPointsPerHour;
     private bool _isFinishClock;
     private bool _isOpen;
 

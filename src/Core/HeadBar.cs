@@ -32,7 +32,7 @@ public readonly record struct HeadBar(float Total, float Elapsed) {
     /// so elapsed and total cover the same span.
     /// </summary>
     public static HeadBar Bucket(int hoursPerBucket, int buckets, double done, Speed speed) {
-        float total = (float)(hoursPerBucket * 3600.0 / speed.Value);
+        float total = (float)(hoursPerBucket * SecondsPerHour / speed.Value);
         float left = (float)Countdown.BucketRemaining(hoursPerBucket, buckets, done, speed);
         // Elapsed is the bucket total minus what is left. Once the buckets are spent, left is 0
         // and the bar reads full.
