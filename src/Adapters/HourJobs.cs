@@ -28,7 +28,7 @@ internal static class HourJobs
     private const float TickSeconds = 0.25f;
 
     /// <summary>
-    /// How often the world's shop is looked at for compost bins.
+    /// How often the world's furniture is looked at for compost bins, in real seconds.
     /// </summary>
     private const float BinScanSeconds = 5f;
 

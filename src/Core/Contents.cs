@@ -14,7 +14,7 @@ public abstract record Contents
     public sealed record Named(string Name) : Contents;
     public sealed record Items(int Count) : Contents;
 
-    // At the bench at the same time as Growing and Ready are below, so a
-    // person can tell "few left" from "most ripe".
+    // Growing and Ready are counted side by side, so a person can tell
+    // "few left" from "most ripe".
     public sealed record Plants(int Growing, int Ready) : Contents;
 }

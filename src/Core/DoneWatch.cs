@@ -31,9 +31,9 @@ public sealed class DoneWatch
             // A second row with the same kind and id in one list is skipped, so only the first is
             // compared and stored.
             if (!_seen.Add(key)) continue;
-            // "Newly live on first sight" does not mean "newly Lit": adding
-            // a second hammer lists the unchanged smelter behind it, and
-            // Lighting it is that old run moving, not new work.
+            // "Running on first sight" does not mean "newly started": a
+            // machine listed for the first time may be an old run moving
+            // on, not new work.
             if (_lastStates.TryGetValue(key, out var last) && Note(row, last) is { } why)
                 (made ??= new()).Add(new(row, why));
             _lastStates[key] = row.State;

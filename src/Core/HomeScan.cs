@@ -47,8 +47,8 @@ public sealed class HomeScan
 
     public void Add(MachineRow row) => _rows.Add(row);
 
-    // One corner shows what is taking a whole home to count. The Farming
-    // page's own rows say how far along each is.
+    // Plants are counted, not listed: one summary row says how many grow,
+    // how many are ready and the soonest one's time.
     public void AddGrowing(int remainSeconds)
     {
         _growing++;

@@ -3,8 +3,8 @@
  */
 namespace MachineSpeed.Core;
 
-// The bench's own flag says whether it holds such a run at all, and one it
-// already holds can be left to move in the tracker; only a newly listed
+// The furniture's own parts say whether it can hold such a job at all, and
+// one already tracked can be left to move in HourJobs; only a newly listed
 // one gets the look.
 public static class HourJobLook
 {

@@ -220,12 +220,12 @@ public static class OverviewTexts
         "{0} growing, {1} ready", "{0} 株生长中，{1} 株可收获");
 
     /// <summary>
-    /// The partial button's label.
+    /// The rush button's label.
     /// </summary>
     public static readonly Phrase RushLabel = new("Rush", "加速完成");
 
     /// <summary>
-    /// The partial button's tip while it will succeed.
+    /// The rush button's tip while it will succeed.
     /// </summary>
     /// <param name="0">At-once cost in survival points.</param>
     public static readonly Phrase RushTip = new(

@@ -50,7 +50,7 @@ public static class RushCost {
             1, int.MaxValue);
     }
 
-    /// <summary>The whole attempt, decided once; the editor only reports it.</summary>
+    /// <summary>The whole attempt, decided once; the Machines window only reports it.</summary>
     /// <remarks>
     /// Only a rushable, running row with some wait left is priced; anything else is not rushable.
     /// </remarks>

@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace MachineSpeed.Core;
 
 /// <summary>
-/// The outcome of trying to rush a machine's wait. A closed set that the editor switches on to decide
+/// The outcome of trying to rush a machine's wait. A closed set that the Machines window switches on to decide
 /// what to label the button — and whether the purchase is enabled at all.
 ///
 /// A closed set rather than a bool, because three of the outcomes say something a caller must not
