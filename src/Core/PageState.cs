@@ -35,7 +35,7 @@ public static class PageState
         BrewTimes? brew,
         DyeTimes? dye) =>
         new(
-            shredder.IsGamePace ? null : (float)shredder.Value,
+            shredder.IsGamePace ? null : shredder.Value,
             brew.HasValue,
             Seconds(brew?.Preview),
             Seconds(brew?.Remain),
