@@ -231,7 +231,8 @@ internal sealed partial class MachineReader
 
     private bool IsStillThere()
     {
-        // The game instance may have changed and still be at home: the pointers are all that tell it apart.
+        // The game instance may have changed and still be at home: the pointers are all that tell
+        // it apart.
         return LoadedGame(out var world, out var config, out var agents) &&
                world.Pointer == _scan.WorldPointer &&
                config.Pointer == _scan.ConfigPointer &&
